@@ -1,0 +1,46 @@
+using System;
+using System.Threading.Tasks;
+using TellaNia.App.Phone.Datastore;
+using TellaNia.App.Phone.Exceptions;
+using TellaNia.App.Phone.Resources;
+using TellaNia.App.Phone.Models;
+using RestSharp;
+using Xamarin.Forms;
+using Newtonsoft.Json;
+
+namespace TellaNia.App.Phone.Services
+{
+    public class PermissionService : BaseService, IPermissionService<Permissions>
+    {
+        private IConfigurationDataStore<Configuration> ConfigurationDataStore => DependencyService.Get<IConfigurationDataStore<Configuration>>();
+
+        public async Task<Permissions> GetPermissionsAsync(bool forceRefresh = false)
+        {
+            RestResponse<Permissions> response = null;
+            try
+            {
+                var configuration = await ConfigurationDataStore.GetConfigurationAsync();
+
+                this.Options.BaseUrl = new Uri(configuration.AppLink);
+                this.CreateClient(this.Options);
+
+                var request = new RestRequest(String.Format("app/2.0/permissions/get"), Method.Get);
+                request.AddHeader("ApiKey", configuration.ApiKey);
+                request.AddHeader("TenantId", configuration.TenantID.ToString());
+                request.AddHeader("Token", configuration.Token);
+
+                response = await this.Client.ExecuteGetAsync<Permissions>(request);
+
+                if (response.IsSuccessful)
+                    return response.Data;
+                this.Error = JsonConvert.DeserializeObject<Models.Error>(response.Content);
+                throw new ServiceException(this.Error);
+            }
+            catch (Exception e)
+            {
+                await this.LogDataStore.AddLogAsync(new Models.Log(exception: e));
+                throw e;
+            }
+        }
+    }
+}

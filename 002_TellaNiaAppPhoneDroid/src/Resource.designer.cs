@@ -1,0 +1,18 @@
+#pragma warning disable 1591
+
+[assembly: global::Android.Runtime.ResourceDesignerAttribute("TellaNia.App.Phone.Droid.Resource", IsApplication=true)]
+
+namespace TellaNia.App.Phone.Droid
+{
+	
+	
+	[global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "13.0.0.73")]
+	public partial class Resource
+	{
+		static Resource()
+		{
+			global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+		}
+	}
+}
+#pragma warning restore 1591
