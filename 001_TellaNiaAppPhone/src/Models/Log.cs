@@ -29,11 +29,11 @@ namespace TellaNia.App.Phone.Models
         {
         }
 
-        public Log(Exception e)
+        public Log(Exception exception)
         {
             Type = "Exception";
-            Message = e.Message;
-            StackTrace = e.StackTrace;
+            Message = exception.Message;
+            StackTrace = exception.StackTrace;
         }
 
         /// <summary>

@@ -1,4 +1,3 @@
-using TellaNia.App.Phone.Extensions;
 using TellaNia.App.Phone.Models;
 using TellaNia.App.Phone.Resources;
 using System;

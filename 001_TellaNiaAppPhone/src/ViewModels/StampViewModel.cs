@@ -139,6 +139,7 @@ namespace TellaNia.App.Phone.ViewModels
             {
                 DocumentStamps.Add(id, stamp);
             }
+            OnPropertyChanged(nameof(DocumentStamps));
         }
 
         /// <summary>
@@ -203,6 +204,7 @@ namespace TellaNia.App.Phone.ViewModels
         public void OnReset()
         {
             DocumentStamps.Clear();
+            OnPropertyChanged(nameof(DocumentStamps));
             ImagePos = "drop.png";
         }
 

@@ -4,7 +4,6 @@ using Microcharts;
 using SkiaSharp;
 using Xamarin.Forms;
 using TellaNia.App.Phone.Models;
-using TellaNia.App.Phone.Helpers;
 using TellaNia.App.Phone.Views;
 using TellaNia.App.Phone.Resources;
 

@@ -1,6 +1,4 @@
-using TellaNia.App.Phone.Helpers;
 using TellaNia.App.Phone.Models;
-using TellaNia.App.Phone.Models.Behaviour;
 
 namespace TellaNia.App.Phone.ViewModels
 {

@@ -1,6 +1,4 @@
-using TellaNia.App.Phone.Data;
 using TellaNia.App.Phone.Models;
-using TellaNia.App.Phone.Models.Behaviour;
 using TellaNia.App.Phone.Resources;
 using TellaNia.App.Phone.Services;
 using TellaNia.App.Phone.Views.Popup;

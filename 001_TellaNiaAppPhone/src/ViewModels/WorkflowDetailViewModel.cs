@@ -1,4 +1,3 @@
-using TellaNia.App.Phone.Data;
 using TellaNia.App.Phone.Models;
 using TellaNia.App.Phone.Resources;
 using TellaNia.App.Phone.Services;

@@ -120,7 +120,7 @@ namespace TellaNia.App.Phone.ViewModels
                 // Id 0 marks the "all" entry; a saved description with Id 0 is restored onto this
                 // entry.
                 Descriptions.Add(new WorkflowDesc { Id = 0, Bezeichnung = "- Alle -" });
-                foreach (var i in (await WorkflowService.SearchWorkflowDescAsync(showLoadingAction: true)).OrderBy(desc => desc.Bezeichnung))
+                foreach (var i in (await WorkflowService.SearchWorkflowDescAsync(forceRefresh: true)).OrderBy(desc => desc.Bezeichnung))
                 {
                     Descriptions.Add(i);
                 }
@@ -150,7 +150,7 @@ namespace TellaNia.App.Phone.ViewModels
             try
             {
                 Types.Clear();
-                foreach (var i in (await WorkflowService.SearchWorkflowTypesAsync(showLoadingAction: true)).OrderBy(desc => desc.Bezeichnung))
+                foreach (var i in (await WorkflowService.SearchWorkflowTypesAsync(forceRefresh: true)).OrderBy(desc => desc.Bezeichnung))
                 {
                     Types.Add(i);
                 }
@@ -173,7 +173,7 @@ namespace TellaNia.App.Phone.ViewModels
             {
                 Groups.Clear();
                 Groups.Add(new WorkflowGroup { Id = 0, Bezeichnung = "- Alle -" });
-                foreach (var i in (await WorkflowService.SearchWorkflowGroupAsync(showLoadingAction: true)).OrderBy(desc => desc.Bezeichnung))
+                foreach (var i in (await WorkflowService.SearchWorkflowGroupAsync(forceRefresh: true)).OrderBy(desc => desc.Bezeichnung))
                 {
                     Groups.Add(i);
                 }
@@ -208,7 +208,7 @@ namespace TellaNia.App.Phone.ViewModels
                     workflowDescId = SelectedDescription.Id;
                 }
 
-                foreach (var i in (await WorkflowService.SearchWorkflowStateAsync(workflowDescId, showLoadingAction: true)).OrderBy(desc => desc.Bezeichnung))
+                foreach (var i in (await WorkflowService.SearchWorkflowStateAsync(workflowDescId, forceRefresh: true)).OrderBy(desc => desc.Bezeichnung))
                 {
                     States.Add(i);
                 }

@@ -72,7 +72,7 @@ namespace TellaNia.App.Phone.ViewModels
             IsBusy = true;
             try
             {
-                Dokument document = (await DocumentService.GetDocumentAsync(id: (int)documentId, showLoadingAction: false));
+                Dokument document = (await DocumentService.GetDocumentAsync(id: (int)documentId, forceRefresh: false));
 
                 // A null document or null file data ends silently, without navigation or alert.
                 if (document != null)

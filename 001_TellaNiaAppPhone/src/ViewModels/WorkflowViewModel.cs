@@ -80,7 +80,7 @@ namespace TellaNia.App.Phone.ViewModels
                 {
                     // The list is cleared before the request, so a failed request leaves it empty.
                     Workflows.Clear();
-                    foreach (var workflow in (await WorkflowService.SearchWorkflowsAsync(showLoadingAction: true)))
+                    foreach (var workflow in (await WorkflowService.SearchWorkflowsAsync(forceRefresh: true)))
                     {
                         Workflows.Add(workflow);
                     }
@@ -104,7 +104,7 @@ namespace TellaNia.App.Phone.ViewModels
         {
             try
             {
-                Dokument document = (await DocumentService.GetDocumentAsync(id: (int)documentId, showLoadingAction: false));
+                Dokument document = (await DocumentService.GetDocumentAsync(id: (int)documentId, forceRefresh: false));
 
                 if (document != null)
                 {

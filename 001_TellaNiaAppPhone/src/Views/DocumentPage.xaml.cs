@@ -1,0 +1,35 @@
+using TellaNia.App.Phone.Models;
+using TellaNia.App.Phone.ViewModels;
+using TellaNia.App.Phone.Views.Tree;
+using System;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace TellaNia.App.Phone.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class DocumentPage : ContentPage
+    {
+        public DocumentPage()
+        {
+            InitializeComponent();
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            ((DocumentViewModel)BindingContext).OnAppearing();
+        }
+
+        void OnSearchClicked(object sender, EventArgs e)
+        {
+            ((DocumentViewModel)BindingContext).SearchDocuments(0, 100);
+        }
+
+        void OnNodeTapped(object sender, TreeViewNode node)
+        {
+            if (node.BindingContext is Dokument document)
+                ((DocumentViewModel)BindingContext).LoadDocument(document.Id);
+        }
+    }
+}
