@@ -59,15 +59,19 @@ namespace TellaNia.App.Phone.Tests
         public int Find(string text)
         {
             foreach (var line in Screen.Split('\n'))
-            {
-                var m = Regex.Match(line, @"^\s*\[?(\d+)[\]\.:)]");
-                if (m.Success && line.Contains(text))
-                    return int.Parse(m.Groups[1].Value);
-            }
+                foreach (Match m in Regex.Matches(line, @"(?<=^|\s)(\d+): (.*?)(?=\s+\d+: |$)"))
+                    if (m.Groups[2].Value.Contains(text))
+                        return int.Parse(m.Groups[1].Value);
             throw new Xunit.Sdk.XunitException($"'{text}' is not on the screen:\n{Screen}");
         }
 
         public string Tap(string text, params string[] answers) => Do($"tap {Find(text)}", answers);
+
+        public string Menu(string text)
+        {
+            Do("menu");
+            return Do($"menu {Find(text)}");
+        }
 
         public string Type(string text, string value) => Do($"type {Find(text)} {value}");
 
