@@ -1,4 +1,4 @@
-// Stand-in for the TellaNia server the app calls under app/2.0: seed data from seed.json, sessions, uploads and changes in memory.
+// Replacement for the server the app talks to (app/2.0/...), which cannot be had here: seed data from seed.json, sessions, uploads and changes in memory.
 using System.Globalization;
 using System.Reflection;
 using System.Security.Cryptography;

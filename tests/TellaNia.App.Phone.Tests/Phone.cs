@@ -45,6 +45,17 @@ namespace TellaNia.App.Phone.Tests
             Screen = Read();
         }
 
+        /// <summary>A fresh device provisioned with a QR image of the seed data and unlocked with the user's PIN.</summary>
+        public static Phone SignedIn(string qrCode = "qr-config.png", string pin = "123456", params (string Name, string Value)[] env)
+        {
+            var phone = new Phone(null, env);
+            phone.Tap("[button QR-Code]", Path.Combine(Root, "stubs", "Server", qrCode));
+            phone.Type("entry", pin);
+            phone.Tap("Entsperren");
+            Assert.Contains("Hallo", phone.Screen);
+            return phone;
+        }
+
         /// <summary>Sends a command and the lines that its prompts will ask for, and returns the next screen.</summary>
         public string Do(string command, params string[] answers)
         {

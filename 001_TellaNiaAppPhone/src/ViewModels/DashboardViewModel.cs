@@ -16,7 +16,10 @@ namespace TellaNia.App.Phone.ViewModels
             get => name;
             set
             {
-                name = Uri.UnescapeDataString(value ?? "");
+                // Shell clears the value when the flyout opens the page again without a query.
+                if (value == null)
+                    return;
+                name = Uri.UnescapeDataString(value);
                 Title = name;
                 OnPropertyChanged("Name");
             }

@@ -1,3 +1,4 @@
+using TellaNia.App.Phone.Datastore;
 using TellaNia.App.Phone.Models;
 using TellaNia.App.Phone.ViewModels;
 using TellaNia.App.Phone.Views.Tree;
@@ -18,7 +19,15 @@ namespace TellaNia.App.Phone.Views
         protected override void OnAppearing()
         {
             base.OnAppearing();
+            // The filter icon shows whether a container or folder scope is stored.
+            bool filter = DependencyService.Get<IConfigurationDataStore<Configuration>>().ContainsFilter();
+            ((DocumentViewModel)BindingContext).FilterImage = ImageSource.FromFile(filter ? "filter_fill.png" : "filter.png");
             ((DocumentViewModel)BindingContext).OnAppearing();
+        }
+
+        async void OnFilterClicked(object sender, EventArgs e)
+        {
+            await Shell.Current.GoToAsync(nameof(FilterPage));
         }
 
         void OnSearchClicked(object sender, EventArgs e)

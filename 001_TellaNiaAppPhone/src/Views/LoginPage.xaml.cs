@@ -23,7 +23,7 @@ namespace TellaNia.App.Phone.Views
             LoginViewModel loginViewModel = (LoginViewModel)BindingContext;
             loginViewModel.OnAppearing();
             // Update Label-Text
-            loginTextLabel.Text = loginViewModel.GetLoginText();
+            loginViewModel.LoginText = loginViewModel.GetLoginText();
         }
 
         public void SelectedIndexChanged(object sender, EventArgs e)
@@ -43,7 +43,7 @@ namespace TellaNia.App.Phone.Views
             // so it is read again afterwards.
             LocalizationResourceManager.Current.CurrentCulture = ci;
             // Update Label-Text
-            loginTextLabel.Text = ((LoginViewModel)BindingContext).GetLoginText();
+            ((LoginViewModel)BindingContext).LoginText = ((LoginViewModel)BindingContext).GetLoginText();
         }
     }
 }
