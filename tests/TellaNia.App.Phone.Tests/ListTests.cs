@@ -165,8 +165,8 @@ namespace TellaNia.App.Phone.Tests
             using var phone = Phone.SignedIn();
             phone.Menu("Termine");
             Assert.DoesNotContain("Betriebsbesichtigung", phone.Screen);
-            phone.Do($"date 2 {DateTime.Today.AddDays(14):yyyy-MM-dd}");
-            phone.Do($"date 3 {DateTime.Today.AddDays(14):yyyy-MM-dd}");
+            phone.Do($"date {phone.Find("[date")} {DateTime.Today.AddDays(14):yyyy-MM-dd}");
+            phone.Do($"date {phone.Find("[date") + 1} {DateTime.Today.AddDays(14):yyyy-MM-dd}");
             Assert.Contains("Jahresgespräch Stadtwerke", phone.Screen);
             phone.Tap("[button Suchen]");
             Assert.Contains("Betriebsbesichtigung", phone.Screen);
@@ -175,10 +175,10 @@ namespace TellaNia.App.Phone.Tests
 
             phone.Menu("Fristen");
             Assert.DoesNotContain("Garantie läuft ab", phone.Screen);
-            phone.Do($"date 3 {DateTime.Today.AddDays(29):yyyy-MM-dd}");
+            phone.Do($"date {phone.Find("[date") + 1} {DateTime.Today.AddDays(29):yyyy-MM-dd}");
             phone.Tap("[button Suchen]");
             Assert.DoesNotContain("Garantie läuft ab", phone.Screen);
-            phone.Do($"date 3 {DateTime.Today.AddDays(30):yyyy-MM-dd}");
+            phone.Do($"date {phone.Find("[date") + 1} {DateTime.Today.AddDays(30):yyyy-MM-dd}");
             phone.Tap("[button Suchen]");
             Assert.Contains("Garantie läuft ab", phone.Screen);
             Assert.Contains("Zahlungsfrist Lieferschein", phone.Screen);

@@ -120,8 +120,9 @@ namespace TellaNia.App.Phone.Tests
             using var phone = Phone.SignedIn(Erika, ErikaPin);
             var home = Copy(phone);
             var id = Guid.NewGuid().ToString("N")[..10];
+            File.Move(home + "rechnung.pdf", home + "beleg.pdf");
             phone.Menu("Hochladen");
-            phone.Tap("[button Datei]", home + "rechnung.pdf");
+            phone.Tap("[button Datei]", home + "beleg.pdf");
             phone.Tap("[button Hochladen]");
             phone.Do($"pick {phone.Find("[picker Recht")} 1");
             var screen = phone.Type("[entry Betreff", id);

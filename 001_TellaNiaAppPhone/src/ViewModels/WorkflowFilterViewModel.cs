@@ -207,11 +207,6 @@ namespace TellaNia.App.Phone.ViewModels
                 {
                     workflowDescId = SelectedDescription.Id;
                 }
-                else if (WorkflowDataStore.GetWorkflowDesc() != null)
-                {
-                    // Not restored yet on appearing: the saved description decides.
-                    workflowDescId = WorkflowDataStore.GetWorkflowDesc().Id;
-                }
 
                 foreach (var i in (await WorkflowService.SearchWorkflowStateAsync(workflowDescId, forceRefresh: true)).OrderBy(desc => desc.Bezeichnung))
                 {
