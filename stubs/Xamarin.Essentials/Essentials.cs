@@ -92,7 +92,12 @@ namespace Xamarin.Essentials
         {
             Console.WriteLine($"{title}: path of the file{(types == null ? "" : " (" + string.Join(", ", types) + ")")} (empty line cancels)?");
             var path = Console.ReadLine()?.Trim().Trim('"');
-            return string.IsNullOrEmpty(path) || !File.Exists(path) ? null : new FileResult(Path.GetFullPath(path));
+            if (string.IsNullOrEmpty(path) || !File.Exists(path))
+                return null;
+            // As on the phone, the app gets a copy in a cache folder, never the picked file itself.
+            var copy = Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "picker", Guid.NewGuid().ToString("N"))).FullName, Path.GetFileName(path));
+            File.Copy(path, copy);
+            return new FileResult(copy);
         }
     }
 }

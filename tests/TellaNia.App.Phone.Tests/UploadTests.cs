@@ -148,7 +148,7 @@ namespace TellaNia.App.Phone.Tests
                 phone.Tap("[button Datei]", home + name);
 
             string Type(string path) => string.Concat(new[] { "IsPdf", "IsText", "IsImage" }
-                .Select(flag => Count(phone, $"select {flag} from Page where Path = ?", path)));
+                .Select(flag => Count(phone, $"select {flag} from Page where Path like ?", "%/" + Path.GetFileName(path))));
             Assert.Equal("001", Type(Directory.GetFiles(Path.Combine(phone.Home, "Documents", "TellaNia")).Single()));
             Assert.Equal("100", Type(home + "SCAN.PDF"));
             Assert.Equal("010", Type(home + "notiz.txt"));
@@ -157,7 +157,7 @@ namespace TellaNia.App.Phone.Tests
 
             Select(phone, "notiz.txt");
             phone.Tap("[button Hochladen]");
-            Assert.Contains($"3: {home}notiz.txt", phone.Screen);
+            Assert.Matches(@"3: /\S+/notiz\.txt", phone.Screen);
         }
 
         [Fact]
@@ -186,7 +186,7 @@ namespace TellaNia.App.Phone.Tests
                 phone.Do("yes");
                 Assert.Equal(1, Count(phone, "select count(*) from Dokument"));
                 Assert.Equal(0, Count(phone, "select count(*) from Page where Path like '%IMG_%'"));
-                Assert.Equal(1, Count(phone, "select count(*) from Page where Path = ?", home + "notiz.txt"));
+                Assert.Equal(1, Count(phone, "select count(*) from Page where Path like ?", "%/notiz.txt"));
                 Assert.All(photos, p => Assert.False(File.Exists(p)));
                 Assert.True(File.Exists(home + "notiz.txt"));
             }

@@ -191,9 +191,9 @@ namespace TellaNia.App.Phone.ViewModels
         }
 
         /// <summary>
-        /// The state list depends on the selected description: with none selected, 0 is sent to the
-        /// service. Because OnAppearing starts this together with LoadWorkflowDescriptions, the
-        /// description may not be restored yet when this reads it.
+        /// The state list depends on the selected description: with none selected, the saved one is
+        /// used, since OnAppearing starts this together with LoadWorkflowDescriptions, which
+        /// restores it; with neither, 0 is sent to the service.
         /// </summary>
         public async void LoadWorkflowStates()
         {
@@ -206,6 +206,10 @@ namespace TellaNia.App.Phone.ViewModels
                 if (this.SelectedDescription != null)
                 {
                     workflowDescId = SelectedDescription.Id;
+                }
+                else if (WorkflowDataStore.GetWorkflowDesc() != null)
+                {
+                    workflowDescId = WorkflowDataStore.GetWorkflowDesc().Id;
                 }
 
                 foreach (var i in (await WorkflowService.SearchWorkflowStateAsync(workflowDescId, forceRefresh: true)).OrderBy(desc => desc.Bezeichnung))
