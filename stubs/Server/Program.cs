@@ -238,7 +238,8 @@ Api("PUT", "document/put", r =>
         throw new Fail(400, 215, "No file was sent");
     var parts = r.Files.Select(f => (Ext: Ext(f.Name, a.Extension), f.Data)).ToList();
     var first = parts[0];
-    bool converted = a.ConvertToPdf && parts.All(p => IsImage(p.Ext));
+    // Merged pages of images become one PDF document, as a PDF conversion does.
+    bool converted = (a.ConvertToPdf || a.MergeFiles && parts.Count > 1) && parts.All(p => IsImage(p.Ext));
     if (converted)
         parts = new() { ("pdf", Pdf(parts.Select(p => p.Data))) };
     var name = string.IsNullOrWhiteSpace(a.Dateiname) ? "Upload " + DateTime.Now.ToString("dd.MM.yyyy HH:mm") : a.Dateiname;
