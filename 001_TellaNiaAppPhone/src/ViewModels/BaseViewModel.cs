@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using System.Threading.Tasks;
 using System.Runtime.CompilerServices;
 using TellaNia.App.Phone.Biometric;
 using TellaNia.App.Phone.Datastore;
@@ -42,8 +43,23 @@ namespace TellaNia.App.Phone.ViewModels
         private ImageSource filterImage;
         public ImageSource FilterImage { get => filterImage; set { filterImage = value; OnPropertyChanged(); } }
 
+        private int filterContainerId = -1;
+
         public virtual void OnAppearing()
         {
+        }
+
+        /// <summary>
+        /// Shows in FilterImage whether a search filter is stored, and tells whether its container
+        /// scope changed since the last call, so a loaded list can follow it.
+        /// </summary>
+        public async Task<bool> ShowFilterAsync()
+        {
+            FilterImage = ImageSource.FromFile(ConfigurationDataStore.ContainsFilter() ? "filter_fill.png" : "filter.png");
+            int scope = (await ConfigurationDataStore.GetConfigurationAsync()).ContainerId;
+            bool changed = filterContainerId >= 0 && filterContainerId != scope;
+            filterContainerId = scope;
+            return changed;
         }
 
         public event PropertyChangedEventHandler PropertyChanged;

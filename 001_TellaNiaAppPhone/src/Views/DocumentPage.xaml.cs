@@ -1,4 +1,3 @@
-using TellaNia.App.Phone.Datastore;
 using TellaNia.App.Phone.Models;
 using TellaNia.App.Phone.ViewModels;
 using TellaNia.App.Phone.Views.Tree;
@@ -20,8 +19,7 @@ namespace TellaNia.App.Phone.Views
         {
             base.OnAppearing();
             // The filter icon shows whether a container or folder scope is stored.
-            bool filter = DependencyService.Get<IConfigurationDataStore<Configuration>>().ContainsFilter();
-            ((DocumentViewModel)BindingContext).FilterImage = ImageSource.FromFile(filter ? "filter_fill.png" : "filter.png");
+            _ = ((DocumentViewModel)BindingContext).ShowFilterAsync();
             ((DocumentViewModel)BindingContext).OnAppearing();
         }
 

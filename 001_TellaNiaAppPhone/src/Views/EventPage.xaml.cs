@@ -1,6 +1,4 @@
 using System;
-using TellaNia.App.Phone.Datastore;
-using TellaNia.App.Phone.Models;
 using TellaNia.App.Phone.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -10,8 +8,6 @@ namespace TellaNia.App.Phone.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class EventPage : ContentPage
     {
-        private int containerId = -1;
-
         public EventPage()
         {
             InitializeComponent();
@@ -20,15 +16,10 @@ namespace TellaNia.App.Phone.Views
         protected override async void OnAppearing()
         {
             base.OnAppearing();
-            // The filter icon shows whether a container or folder scope is stored.
-            var store = DependencyService.Get<IConfigurationDataStore<Configuration>>();
-            ((EventViewModel)this.BindingContext).FilterImage = ImageSource.FromFile(store.ContainsFilter() ? "filter_fill.png" : "filter.png");
             ((EventViewModel)this.BindingContext).OnAppearing();
             // The list follows a container scope changed on the filter page.
-            int scope = (await store.GetConfigurationAsync()).ContainerId;
-            if (containerId >= 0 && containerId != scope)
+            if (await ((EventViewModel)this.BindingContext).ShowFilterAsync())
                 ((EventViewModel)this.BindingContext).Refresh();
-            containerId = scope;
         }
 
         async void OnFilterClicked(object sender, EventArgs e)

@@ -1,6 +1,4 @@
 using System;
-using TellaNia.App.Phone.Datastore;
-using TellaNia.App.Phone.Models;
 using TellaNia.App.Phone.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -10,8 +8,6 @@ namespace TellaNia.App.Phone.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ReminderPage : ContentPage
     {
-        private int containerId = -1;
-
         public ReminderPage()
         {
             InitializeComponent();
@@ -20,15 +16,10 @@ namespace TellaNia.App.Phone.Views
         protected override async void OnAppearing()
         {
             base.OnAppearing();
-            // The filter icon shows whether a container or folder scope is stored.
-            var store = DependencyService.Get<IConfigurationDataStore<Configuration>>();
-            ((ReminderViewModel)this.BindingContext).FilterImage = ImageSource.FromFile(store.ContainsFilter() ? "filter_fill.png" : "filter.png");
             ((ReminderViewModel)this.BindingContext).OnAppearing();
             // The list follows a container scope changed on the filter page.
-            int scope = (await store.GetConfigurationAsync()).ContainerId;
-            if (containerId >= 0 && containerId != scope)
+            if (await ((ReminderViewModel)this.BindingContext).ShowFilterAsync())
                 ((ReminderViewModel)this.BindingContext).Refresh();
-            containerId = scope;
         }
 
         async void OnFilterClicked(object sender, EventArgs e)
