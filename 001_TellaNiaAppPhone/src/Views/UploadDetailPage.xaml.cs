@@ -8,8 +8,6 @@ namespace TellaNia.App.Phone.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class UploadDetailPage : ContentPage
     {
-        private bool popupShown;
-
         public UploadDetailPage()
         {
             InitializeComponent();
@@ -18,20 +16,7 @@ namespace TellaNia.App.Phone.Views
         protected override void OnAppearing()
         {
             base.OnAppearing();
-            // Closing a popup (shown as a modal page) is no new visit, so nothing is reloaded.
-            if (popupShown)
-            {
-                popupShown = false;
-                return;
-            }
             ((UploadDetailViewModel)BindingContext).OnAppearing();
-        }
-
-        protected override void OnDisappearing()
-        {
-            base.OnDisappearing();
-            // The popup's modal page is on the stack only once the push has run.
-            Device.BeginInvokeOnMainThread(() => popupShown = Navigation.ModalStack.Count > 0);
         }
 
         void OnTopicFocused(object sender, FocusEventArgs e)

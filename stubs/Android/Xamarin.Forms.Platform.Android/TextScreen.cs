@@ -29,6 +29,7 @@ namespace Xamarin.Forms.Platform.Android
         private static long lastWork;
         private static volatile object waiting;
         private static Page shown;
+        private static Page under;
         private static Input input;
 
         internal static bool IsUiThread => Thread.CurrentThread == Ui;
@@ -156,19 +157,37 @@ namespace Xamarin.Forms.Platform.Android
             Print("(still working)");
         }
 
-        // The page shown changed: the old one disappears, the new one appears, as the phone's renderers do.
+        // The page shown changed: the old one disappears, the new one appears, as the phone's renderers do. A modal page
+        // is a popup, which the phone shows as a dialog: the page under it (under) neither disappears nor
+        // appears again for it.
         private static void Follow()
         {
             for (int i = 0; i < 10 && Current() != shown; i++)
             {
                 var old = shown;
                 shown = Current();
-                old?.SendDisappearing();
-                if (shown != null)
+                bool popup = shown != null && Application.Current.MainPage.Navigation.ModalStack.Contains(shown);
+                if (popup && under == null)
+                {
+                    under = old;
+                }
+                else
+                {
+                    old?.SendDisappearing();
+                }
+                if (!popup && under != shown)
+                {
+                    under?.SendDisappearing();
+                }
+                if (shown != null && shown != under)
                 {
                     Application.Current.MainPage.IsPlatformEnabled = true;
                     shown.IsPlatformEnabled = true;
                     shown.SendAppearing();
+                }
+                if (!popup)
+                {
+                    under = null;
                 }
             }
         }
