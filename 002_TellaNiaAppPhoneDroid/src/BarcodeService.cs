@@ -27,6 +27,8 @@ namespace TellaNia.App.Phone.Droid
                 var intPixels = new int[bitmapWidth * bitmapHeight];
 
                 bitmap.GetPixels(intPixels, 0, bitmapWidth, 0, 0, bitmapWidth, bitmapHeight);
+                // The pixels are copied, so the native bitmap memory is freed at once.
+                bitmap.Recycle();
 
                 // Three bytes per pixel in R, G, B order, matching the layout RGBLuminanceSource
                 // expects for the given width and height.

@@ -27,9 +27,11 @@ namespace TellaNia.App.Phone.Droid
         /// </summary>
         protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            // Redraw when the view's size changes so the thumbnail is placed against the new
-            // width.
-            if (e.PropertyName == VisualElement.HeightProperty.PropertyName || e.PropertyName == VisualElement.WidthProperty.PropertyName)
+            base.OnElementPropertyChanged(sender, e);
+
+            // Redraw when the view's size or PDF path changes so the thumbnail is placed against
+            // the new width and shows the new file.
+            if (e.PropertyName == VisualElement.HeightProperty.PropertyName || e.PropertyName == VisualElement.WidthProperty.PropertyName || e.PropertyName == PdfThumbnailView.PathProperty.PropertyName)
             {
                 Invalidate();
             }
@@ -90,30 +92,43 @@ namespace TellaNia.App.Phone.Droid
             if (pdfFile.Exists())
             {
                 ParcelFileDescriptor fileDescriptor = ParcelFileDescriptor.Open(pdfFile, ParcelFileMode.ReadOnly);
-                var pdfRenderer = new PdfRenderer(fileDescriptor);
+                PdfRenderer pdfRenderer = null;
 
-                int pageCount = pdfRenderer.PageCount;
-
-                for (int i = 0; i < pageCount; i = i + 1)
+                try
                 {
-                    var page = pdfRenderer.OpenPage(i);
+                    pdfRenderer = new PdfRenderer(fileDescriptor);
 
-                    Bitmap pageBitmap = Bitmap.CreateBitmap(page.Width, page.Height, Bitmap.Config.Argb8888);
+                    int pageCount = pdfRenderer.PageCount;
 
-                    page.Render(pageBitmap, null, null, PdfRenderMode.ForDisplay);
+                    for (int i = 0; i < pageCount; i = i + 1)
+                    {
+                        var page = pdfRenderer.OpenPage(i);
 
-                    bitmaps.Add(pageBitmap);
+                        try
+                        {
+                            Bitmap pageBitmap = Bitmap.CreateBitmap(page.Width, page.Height, Bitmap.Config.Argb8888);
 
-                    //Close the page
-                    page.Close();
+                            page.Render(pageBitmap, null, null, PdfRenderMode.ForDisplay);
 
-                    // Stops after the first page, so only page zero is ever rendered.
-                    break;
+                            bitmaps.Add(pageBitmap);
+                        }
+                        finally
+                        {
+                            //Close the page
+                            page.Close();
+                        }
+
+                        // Stops after the first page, so only page zero is ever rendered.
+                        break;
+                    }
                 }
-
-                // The renderer is closed before the descriptor it reads from.
-                pdfRenderer.Close();
-                fileDescriptor.Close();
+                finally
+                {
+                    // The renderer is closed before the descriptor it reads from, also when opening
+                    // or rendering fails.
+                    pdfRenderer?.Close();
+                    fileDescriptor.Close();
+                }
             }
 
             if (bitmaps.Count > 0)

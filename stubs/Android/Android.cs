@@ -255,6 +255,11 @@ namespace Android.Graphics
                 }
             }
         }
+
+        public void Recycle()
+        {
+            Pixels.Dispose();
+        }
     }
 
     public static class BitmapFactory

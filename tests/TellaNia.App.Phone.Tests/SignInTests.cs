@@ -94,12 +94,27 @@ namespace TellaNia.App.Phone.Tests
             phone.Menu("Container");
             phone.Type("Suchtext", "a");
             Assert.Contains("Ihre Sitzung ist abgelaufen", phone.Tap("[button Suchen]"));
+
+            // A logout the server does not answer still ends on the login page, without a crash.
+            phone.Menu("Abmelden");
+            phone.Do("yes");
+            Login(phone);
+            phone.Menu("Konfiguration");
+            phone.Type("[entry AppLink", "http://127.0.0.1:9/");
+            phone.Tap("[button Speichern]");
+            phone.Menu("Hilfe");
+            phone.Tap("onoff.png");
+            var screen = phone.Do("yes");
+            Assert.Contains("=== LoginPage ===", screen);
+            Assert.DoesNotMatch("(?m)^! ", screen);
         }
 
         [Fact]
         public void HelpFromFlyoutOpensNoTopicAndLogListsTheEntriesOfTheRun()
         {
             using var phone = new Phone();
+            var website = Path.Combine(Phone.Root, "tests", "TellaNia.App.Phone.Tests", "qr-website.png");
+            Assert.Contains("[Fehler] Die Anmeldung ist fehlgeschlagen.", phone.Tap("[button QR-Code]", website));
             phone.Tap("[button QR-Code]", Qr());
             phone.Type("○", "000000");
             phone.Tap("Entsperren");
@@ -110,6 +125,8 @@ namespace TellaNia.App.Phone.Tests
             Assert.DoesNotContain("Scannen Sie zuerst", phone.Screen);
             Assert.Contains("=== LoggingPage: Protokoll ===", phone.Tap("[LOG]"));
             Assert.Contains("Wrong PIN", phone.Screen);
+            Assert.Contains("Unexpected character encountered while parsing value: h.", phone.Screen);
+            Assert.DoesNotContain("Netzwerkzugang", phone.Screen);
         }
 
         [Fact]

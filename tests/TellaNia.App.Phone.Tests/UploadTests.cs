@@ -198,6 +198,13 @@ namespace TellaNia.App.Phone.Tests
             again.Menu("Hochladen");
             Assert.Equal("1", Pages(again, "notiz.txt"));
             Assert.DoesNotContain("IMG_", again.Screen);
+
+            // With the last document deleted none is selected, so upload has no document to open.
+            Select(again, "notiz.txt");
+            again.Tap("Löschen");
+            again.Do("yes");
+            Assert.Contains("[Fehler] Das Dokument konnte nicht hochgeladen werden.", again.Tap("[button Hochladen]"));
+            Assert.DoesNotContain("UploadDetailPage", again.Screen);
         }
 
         /// <summary>Copies the test files into the phone's HOME (the file picker hands the app the file itself).</summary>

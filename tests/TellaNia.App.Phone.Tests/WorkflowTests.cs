@@ -192,6 +192,16 @@ namespace TellaNia.App.Phone.Tests
             phone.Tap("[button Detail]");
             Assert.Contains("[Hinweis] Dieser Workflow hat kein Dokument.", phone.Screen);
             Assert.DoesNotContain("WorkflowDetailPage", phone.Screen);
+
+            // After the help page's logout the listed workflow's file is refused: the load error, no detail page.
+            phone.Menu("Hilfe");
+            phone.Tap("onoff.png");
+            phone.Do("yes");
+            phone.Menu("Workflow");
+            phone.Tap(Stadtwerke);
+            phone.Tap("[button Detail]");
+            Assert.Contains("[Fehler] Das Dokument konnte nicht geladen werden.", phone.Screen);
+            Assert.DoesNotContain("WorkflowDetailPage", phone.Screen);
         }
 
         static string Pick(Phone phone, string picker, string item)

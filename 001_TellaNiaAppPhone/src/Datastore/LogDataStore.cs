@@ -44,10 +44,8 @@ namespace TellaNia.App.Phone.Datastore
             }
             catch (Exception e)
             {
-                // A failure here goes through the same log store, so a lasting database fault can
-                // repeat the call many times.
-                await LogDataStore.AddLogAsync(new Log(e));
-
+                // A failure here is not logged through this same store again, so a lasting
+                // database fault ends in one exception for the caller.
                 throw e;
             }
         }

@@ -21,7 +21,10 @@ namespace TellaNia.App.Phone.Exceptions
         /// </summary>
         public ServiceException(string message) { }
 
-        public ServiceException(string message, Exception innerException) { }
+        public ServiceException(string message, Exception innerException) : base(message, innerException)
+        {
+            this.InternalException = innerException;
+        }
 
         /// <summary>
         /// Any exception is reported under error code 100.

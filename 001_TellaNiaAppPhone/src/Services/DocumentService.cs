@@ -72,12 +72,13 @@ namespace TellaNia.App.Phone.Services
         }
 
         /// <summary>
-        /// Downloads the file bytes of one document. Unlike the other calls, no success check
-        /// happens here: the method returns whatever bytes DownloadDataAsync yields, and only
-        /// exceptions reach the logging path below.
+        /// Downloads the file bytes of one document. As in the other calls, a failed request
+        /// becomes a ServiceException with the server's error.
         /// </summary>
         public async Task<byte[]> GetDocumentFileAsync(int id, bool forceRefresh = false)
         {
+            RestResponse response = null;
+
             try
             {
                 var config = await ConfigurationDataStore.GetConfigurationAsync();
@@ -94,9 +95,13 @@ namespace TellaNia.App.Phone.Services
                 // request a different variant from the server.
                 request.AddParameter("Original", false, ParameterType.QueryString);
 
-                // No Error object is parsed on this path, so a failed download never becomes a
-                // ServiceException here.
-                return await Client.DownloadDataAsync(request);
+                response = await Client.ExecuteGetAsync(request);
+
+                if (response.IsSuccessful)
+                    return response.RawBytes;
+
+                Error = JsonConvert.DeserializeObject<Error>(response.Content);
+                throw new ServiceException(Error);
             }
             catch (Exception e)
             {

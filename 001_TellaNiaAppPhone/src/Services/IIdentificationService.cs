@@ -6,8 +6,8 @@ namespace TellaNia.App.Phone.Services
     /// <summary>
     /// Contract for server version checks, login and logout. The three Login overloads differ only
     /// in the credentials passed: user id with password, a PIN alone, or none at all. The logintype
-    /// value tells the implementation which kind of login is meant. Logout returns nothing, so a
-    /// caller cannot await it or learn whether it succeeded.
+    /// value tells the implementation which kind of login is meant. Logout returns a task, so a
+    /// caller awaits it and catches its failure.
     /// </summary>
     public interface IIdentificationService<T>
     {
@@ -45,7 +45,7 @@ namespace TellaNia.App.Phone.Services
         /// User logout.
         /// </summary>
         /// <param name="user"><see cref="User"/>User to logout.</param>
-        void Logout(User user);
+        Task Logout(User user);
 
         /// <summary>
         /// Get Error

@@ -102,6 +102,7 @@ namespace TellaNia.App.Phone.Services
                             configuration.PinNecessary = true;
 
                             await ConfigurationDataStore.AddConfigurationAsync(configuration);
+                            return null;
                         }
                         else
                         {
@@ -241,6 +242,7 @@ namespace TellaNia.App.Phone.Services
                             configuration.PinNecessary = true;
 
                             await ConfigurationDataStore.AddConfigurationAsync(configuration);
+                            return null;
                         }
                         else
                         {
@@ -260,7 +262,7 @@ namespace TellaNia.App.Phone.Services
             }
         }
 
-        public async void Logout(User user)
+        public async Task Logout(User user)
         {
             try
             {

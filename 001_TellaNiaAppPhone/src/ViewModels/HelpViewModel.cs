@@ -48,7 +48,7 @@ namespace TellaNia.App.Phone.ViewModels
                 {
                     if (TempDataStore.GetUser() != null)
                     {
-                        IdentificationService.Logout(TempDataStore.GetUser());
+                        await IdentificationService.Logout(TempDataStore.GetUser());
                         TempDataStore.SetUser(null);
                     }
                 }

@@ -64,10 +64,10 @@ namespace TellaNia.App.Phone.ViewModels
         /// Chooses the login mode each time the page appears. PinNecessary is checked first and
         /// returns early, so a required PIN overrides both biometric and ID/password login.
         /// </summary>
-        public override void OnAppearing()
+        public override async void OnAppearing()
         {
             base.OnAppearing();
-            GetConfiguration();        
+            await GetConfiguration();
             
             if (Configuration.PinNecessary)
             {
@@ -108,7 +108,7 @@ namespace TellaNia.App.Phone.ViewModels
             }
         }
 
-        private async void GetConfiguration()
+        private async Task GetConfiguration()
         {
             IsBusy = true;
             try
@@ -429,7 +429,9 @@ namespace TellaNia.App.Phone.ViewModels
                     }
                 } catch (Exception ex)
                 {
-                    // Parse, storage and login failures all end in the same login-failed alert.
+                    // Parse, storage and login failures are logged and all end in the same
+                    // login-failed alert.
+                    await LogDataStore.AddLogAsync(new Log(ex));
                     await Application.Current.MainPage.DisplayAlert(AppResources.Error, AppResources.ErrorLoginFailed, AppResources.Ok);
                 }
             }

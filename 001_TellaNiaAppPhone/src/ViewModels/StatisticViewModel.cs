@@ -110,7 +110,7 @@ namespace TellaNia.App.Phone.ViewModels
         }
 
         //Hochgeladene Dokumente pro Wochentag
-        public async void CreateWeekleyUploadStatistic(Models.Info info)
+        public void CreateWeekleyUploadStatistic(Models.Info info)
         {
             //Metadaten
             var statistic = new Statistic()
@@ -198,7 +198,7 @@ namespace TellaNia.App.Phone.ViewModels
         }
 
         //Angesehene Dokumente pro Tag
-        public async void CreateWeekleyDocumentStatistic(Models.Info info)
+        public void CreateWeekleyDocumentStatistic(Models.Info info)
         {
             //Metadaten
             var statistic = new Statistic()

@@ -201,8 +201,8 @@ namespace TellaNia.App.Phone.ViewModels
             //speichern
             TempDataStore.SetSelectedRight(Right);
 
-            // When Topic1 is empty but Topic2 is set, the result starts with a separator, for
-            // example ";B".
+            // A separator is put only between non-empty topics, so Topic1 empty and Topic2 "B"
+            // gives "B".
             if (!string.IsNullOrEmpty(Topic1))
             {
                 topics = Topic1;
@@ -212,12 +212,12 @@ namespace TellaNia.App.Phone.ViewModels
             // appended and the result is an empty string.
             if (!string.IsNullOrEmpty(Topic2))
             {
-                topics += ";" + Topic2;
+                topics += (topics == "" ? "" : ";") + Topic2;
             }
 
             if (!string.IsNullOrEmpty(Topic3))
             {
-                topics += ";" + Topic3;
+                topics += (topics == "" ? "" : ";") + Topic3;
             }
 
             return topics;

@@ -78,8 +78,8 @@ namespace TellaNia.App.Phone.ViewModels
             IsBusy = true;
             try
             {
-                // Adds to the existing collection without clearing it, so a second load appends
-                // duplicates.
+                // Clears the collection first, so a second load does not append duplicates.
+                Documents.Clear();
                 var items = await DocumentDataStore.GetDocumentsAsync();
                 foreach (var item in items)
                 {
@@ -128,10 +128,14 @@ namespace TellaNia.App.Phone.ViewModels
                     }
 
                     // Selects the first remaining document so follow-up commands have a target; an
-                    // empty list keeps the removed document selected.
+                    // empty list leaves none selected.
                     if (Documents.Count > 0)
                     {
                         SelectedDocument = Documents[0];
+                    }
+                    else
+                    {
+                        SelectedDocument = null;
                     }
                 }
             }

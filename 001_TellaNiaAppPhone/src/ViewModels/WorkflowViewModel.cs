@@ -137,32 +137,40 @@ namespace TellaNia.App.Phone.ViewModels
         }
 
         /// <summary>
-        /// The detail page is opened even when no file data came back, using the document's
-        /// existing Path.
+        /// The detail page shows the downloaded file; a failed download is logged and shown as
+        /// the load error instead.
         /// </summary>
         public async void OnSelectWorkflowTapped()
         {
-            if (SelectedWorkflow != null)
+            try
             {
-                // A workflow without a document shows a message instead of opening the detail
-                // page.
-                if (SelectedWorkflow.Dokument != null)
+                if (SelectedWorkflow != null)
                 {
-                    var data = await DocumentService.GetDocumentFileAsync(SelectedWorkflow.Dokument.Id, false);
-                    if (data != null)
+                    // A workflow without a document shows a message instead of opening the detail
+                    // page.
+                    if (SelectedWorkflow.Dokument != null)
                     {
-                        SelectedWorkflow.Dokument = await DocumentDataStore.WriteDocumentFileAsync(data, SelectedWorkflow.Dokument);
+                        var data = await DocumentService.GetDocumentFileAsync(SelectedWorkflow.Dokument.Id, false);
+                        if (data != null)
+                        {
+                            SelectedWorkflow.Dokument = await DocumentDataStore.WriteDocumentFileAsync(data, SelectedWorkflow.Dokument);
+                        }
+                        await Shell.Current.GoToAsync(String.Format("{0}?{1}={2}&{3}={4}", "WorkflowDetailPage", "WorkflowId", SelectedWorkflow.Id, "Uri", SelectedWorkflow.Dokument.Path));
                     }
-                    await Shell.Current.GoToAsync(String.Format("{0}?{1}={2}&{3}={4}", "WorkflowDetailPage", "WorkflowId", SelectedWorkflow.Id, "Uri", SelectedWorkflow.Dokument.Path));
+                    else
+                    {
+                        await Application.Current.MainPage.DisplayAlert(AppResources.Message, AppResources.ErrorShowWorkflowDocument, AppResources.Ok);
+                    }
                 }
                 else
                 {
-                    await Application.Current.MainPage.DisplayAlert(AppResources.Message, AppResources.ErrorShowWorkflowDocument, AppResources.Ok);
+                    await Application.Current.MainPage.DisplayAlert(AppResources.Error, AppResources.ErrorSelectWorkflow, AppResources.Ok);
                 }
             }
-            else
+            catch (Exception ex)
             {
-                await Application.Current.MainPage.DisplayAlert(AppResources.Error, AppResources.ErrorSelectWorkflow, AppResources.Ok);
+                await LogDataStore.AddLogAsync(new Log(ex));
+                await Application.Current.MainPage.DisplayAlert(AppResources.Error, AppResources.ErrorLoadDocument, AppResources.Ok);
             }
         }
 
